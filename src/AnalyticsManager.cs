@@ -35,7 +35,7 @@ public class AnalyticsManager
 	/// Sends the event.
 	/// </summary>
 	/// <param name="eventDataList">Event list.</param>
-	public static void SendEvent(string[] eventDataList)
+	public static void SendEvent(params string[] eventDataList)
 	{
 		if(!PlayerPrefs.HasKey(DeviceInfoKey))
 		{

@@ -11,7 +11,7 @@ public class AppUtilPlayModeTest
     [UnityTest, Timeout (1000000)]
     public IEnumerator ConnectWWW () 
     {
-        string dataURL = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec";
+        string dataURL = App.AppInfo.GAS_URL;
         byte[] rawData = null;
  
         // Yielding the enumerator lets the test runner wait until the download completes.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// 広告情報

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// AutoTest
@@ -10,6 +10,8 @@ namespace AppSample
 	public static class AutoTest
 	{
 		//GUI設定
-		public static Type[] TypeList = new Type[] {typeof(AppSample.PlayerStatus)};
+		public static Type[] TypeList = new Type[] {typeof(App.PlayerStatus)};
+		//テストケースのシート名
+		public static readonly string TESTCASE_SHEET = "TestCase";
 	}
 }

@@ -1,4 +1,4 @@
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// BuildInfo

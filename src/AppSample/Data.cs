@@ -5,7 +5,7 @@ using I2.Loc;
 using System.Linq;
 using System;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// データ

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// DataRangeクラスのサンプル

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using UnityEngine.UI;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// DebugMenu
@@ -12,6 +12,6 @@ namespace AppSample
 		//テキスト位置
 		public static readonly TextAnchor GUIDETEXT_POSITION = TextAnchor.UpperLeft;
 		//GUI設定（Settingはデフォルトでテスト系でも使用するため省略不可）
-		public static Type[] TypeList = new Type[] {typeof(AppSample.PlayerStatus),typeof(AppSample.Settings),typeof(AppSample.DebugTemp)};
+		public static Type[] TypeList = new Type[] {typeof(App.PlayerStatus),typeof(App.Settings),typeof(App.DebugTemp)};
 	}
 }

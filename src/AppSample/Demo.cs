@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using I2.Loc;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// デモ

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// Higher values sit above lower ones: DEBUG_MENU tops everything and BG_CANVAS lies below 0.

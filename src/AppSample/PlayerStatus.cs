@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using I2.Loc;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// 設定画面
@@ -34,6 +34,27 @@ namespace AppSample
 		{
 			get{ return PlayerPrefs.GetInt ("Sample2", 0); }
 			set { PlayerPrefs.SetInt ("Sample2",value); }
+		}
+
+		[AppUtil.TitleAttribute("国")]
+		public static string CountryName
+		{
+			get{ return PlayerPrefs.GetString ("CountryName", "日本"); }
+			set { PlayerPrefs.SetString ("CountryName",value); }
+		}
+
+		[AppUtil.TitleAttribute("次のおしり")]
+		public static DateTime NextTimeOsiri
+		{
+			get{ return new DateTime (long.Parse (PlayerPrefs.GetString ("NextTimeOsiri", "0"))); }
+			set { PlayerPrefs.SetString ("NextTimeOsiri",value.Ticks.ToString ()); }
+		}
+
+		[AppUtil.TitleAttribute("イベント回数")]
+		public static int EventCount
+		{
+			get{ return PlayerPrefs.GetInt ("EventCount", 0); }
+			set { PlayerPrefs.SetInt ("EventCount",value); }
 		}
 		//▲ステータス
 	}

@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
-using AppSample;
+using App;
 using I2.Loc;
 
-namespace AppSample
+namespace App
 {
 	/// <summary>
 	/// Utility
