@@ -50,10 +50,10 @@ public static class Program
         PlayerPrefs.Save();
     }
 
-    /// <summary>One frame, waiting for the clock.</summary>
+    /// <summary>One frame, waiting for the clock (a frame that comes late is not caught up).</summary>
     static void Frame()
     {
-        nextFrame += FrameTime;
+        nextFrame = Math.Max(nextFrame + FrameTime, clock.Elapsed.TotalSeconds);
         double wait = nextFrame - clock.Elapsed.TotalSeconds;
         if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
         Host.Step(FrameTime);

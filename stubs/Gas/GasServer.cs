@@ -57,7 +57,7 @@ public static class GasServer
         {
             string path = SheetPath(folder, ssid, sheet);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.AppendAllText(path, fields["data"] + "\n", Encoding.UTF8);
+            File.AppendAllText(path, fields["data"] + "\n", new UTF8Encoding(false));
             answer = "OK";
         }
         else if (ssid == null)
