@@ -89,12 +89,9 @@ namespace UnityEngine
         public string[] parameterNames = new string[0];
     }
 
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-
     public class AnimatorControllerParameter
     {
         public string name;
-        public AnimatorControllerParameterType type = AnimatorControllerParameterType.Float;
     }
 
     public struct AnimatorStateInfo
@@ -103,7 +100,6 @@ namespace UnityEngine
         public float normalizedTime;
         public float length;
         public int fullPathHash;
-        public int shortNameHash;
     }
 
     public struct AnimatorClipInfo
@@ -149,7 +145,7 @@ namespace UnityEngine
         {
             var clip = Current;
             if (clip == null) return new AnimatorStateInfo();
-            return new AnimatorStateInfo { loop = clip.isLooping, normalizedTime = normalizedTime, length = clip.length, fullPathHash = StringToHash("Base Layer." + clip.name), shortNameHash = StringToHash(clip.name) };
+            return new AnimatorStateInfo { loop = clip.isLooping, normalizedTime = normalizedTime, length = clip.length, fullPathHash = StringToHash("Base Layer." + clip.name) };
         }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {

@@ -208,7 +208,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Host.StopCoroutines(c => c.owner == this && c.root == routine); }
         public void StopCoroutine(string methodName) { Host.StopCoroutines(c => c.owner == this && c.methodName == methodName); }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(c => c == routine); }
-        public void StopAllCoroutines() { Host.StopCoroutines(c => c.owner == this); }
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time); }
     }
 
@@ -238,8 +237,6 @@ namespace UnityEngine
             if (!before && gameObject.activeInHierarchy) Host.Wake(gameObject);
         }
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         public Vector3 lossyScale
@@ -256,7 +253,6 @@ namespace UnityEngine
                 localPosition = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
             }
         }
-        public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
         public void Rotate(Vector3 eulers) { localRotation = new Quaternion(localRotation.eulerAngles + eulers); }
         public void Translate(Vector3 translation) { position += translation; }
 

@@ -1,5 +1,6 @@
 // Plain stand-ins for the services that the game uses and that are not rebuilt here: Unity Ads,
-// Unity Cloud Bug Reporting, and Google Mobile Ads. They answer as a quiet service would; tests may set what they answer.
+// Unity Cloud Bug Reporting, and Google Mobile Ads. They answer as a quiet service would; tests
+// may set what they answer.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -94,14 +95,13 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize Banner = new AdSize();
     }
 
-    /// <summary>A banner that remembers whether it is shown.</summary>
+    /// <summary>A banner that says when it is shown or hidden.</summary>
     public class BannerView
     {
         public readonly string AdUnitId;
-        public bool IsShown { get; private set; }
         public BannerView(string adUnitId, AdSize adSize, int x, int y) { AdUnitId = adUnitId; }
         public void LoadAd(AdRequest request) { }
-        public void Show() { IsShown = true; Debug.Log("BannerView.Show " + AdUnitId); }
-        public void Hide() { IsShown = false; Debug.Log("BannerView.Hide " + AdUnitId); }
+        public void Show() { Debug.Log("BannerView.Show " + AdUnitId); }
+        public void Hide() { Debug.Log("BannerView.Hide " + AdUnitId); }
     }
 }

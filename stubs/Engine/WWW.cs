@@ -21,10 +21,8 @@ namespace UnityEngine
         public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             request = Send(url, form);
         }
-        public string url { get; private set; }
 
         static async Task<(byte[], string)> Send(string url, WWWForm form)
         {
