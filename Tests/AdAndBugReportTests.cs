@@ -17,7 +17,7 @@ public class AdAndBugReportTests : GameTest
         UnityEngine.SceneManagement.SceneManager.LoadScene("タイトル");
         Frames(0.1f);
         Application.logMessageReceivedThreaded -= onLog;
-        Assert.AreEqual(new[] { "BannerView.Hide", "BannerView.Show", "BannerView.Hide" }, banner.SkipWhile(b => b == "BannerView.Hide").Prepend("BannerView.Hide").ToArray());
+        Assert.AreEqual(new[] { "BannerView.Show", "BannerView.Hide" }, banner.SkipWhile(b => b == "BannerView.Hide").ToArray());
     }
 
     [TestCase(true, ShowResult.Finished, "OnFinished,OnClosed", true)]
