@@ -480,9 +480,10 @@ namespace UnityEngine
             GameObject go = pressed;
             pressed = null;
             SendMouse(go, "OnMouseUp");
+            if (!pressedCollider) return;
             Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             point.z = pressedCollider.bounds.center.z;
-            if (pressedCollider && pressedCollider.bounds.Contains(point)) SendMouse(go, "OnMouseUpAsButton");
+            if (pressedCollider.bounds.Contains(point)) SendMouse(go, "OnMouseUpAsButton");
         }
 
         public static bool Click(GameObject go)
