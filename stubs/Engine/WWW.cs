@@ -45,7 +45,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !request.Wait(TimeSpan.FromSeconds(Time.unscaledDeltaTime)); } }
         /// <summary>The answer's body, also when the server answered an error.</summary>
         public byte[] bytes { get { return request.Result.body; } }
-        public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public string error { get { return request.Result.error; } }
     }
 }
