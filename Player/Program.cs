@@ -20,8 +20,10 @@ using UnityEngine.UI;
 public static class Program
 {
     const float FrameTime = 1 / 60f;
+    /// <summary>Unity's Time.maximumDeltaTime: a frame counts at most this long.</summary>
+    const double MaximumDeltaTime = 1 / 3.0;
     static readonly Stopwatch clock = Stopwatch.StartNew();
-    static double nextFrame;
+    static double nextFrame, lastFrame;
 
     public static void Main(string[] args)
     {
@@ -50,13 +52,18 @@ public static class Program
         PlayerPrefs.Save();
     }
 
-    /// <summary>One frame, waiting for the clock (a frame that comes late is not caught up).</summary>
+    /// <summary>One frame, waiting for the clock (a frame that comes late is not caught up),
+    /// stepped with the time that really passed since the previous one, as Time.deltaTime is.</summary>
     static void Frame()
     {
         nextFrame = Math.Max(nextFrame + FrameTime, clock.Elapsed.TotalSeconds);
         double wait = nextFrame - clock.Elapsed.TotalSeconds;
         if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
-        Host.Step(FrameTime);
+        double now = clock.Elapsed.TotalSeconds;
+        // a frame that wakes a frame or more late counts the clock anew from itself, so the next one is not hurried in
+        if (now - nextFrame >= FrameTime) nextFrame = now;
+        Host.Step((float)Math.Min(now - lastFrame, MaximumDeltaTime));
+        lastFrame = now;
     }
 
     static bool Run(string[] words)

@@ -54,9 +54,10 @@ public class AdAndBugReportTests : GameTest
     [Test]
     public void FramerateMonitorReportsALongSlumpOnce()
     {
-        UnityBugReporting.Configure();
+        UnityBugReporting.CurrentClient = null;
+        UnityEngine.SceneManagement.SceneManager.LoadScene("タイトル");
+        Frames(0.1f);
         var sent = UnityBugReporting.CurrentClient.Sent;
-        new GameObject().AddComponent<FramerateMonitor>();
         for (int i = 0; i < 95; i++) Host.Step(0.1f);
         Host.Step(0.05f);
         for (int i = 0; i < 95; i++) Host.Step(0.1f);

@@ -434,10 +434,12 @@ namespace UnityEngine
                 Debug.LogError("Scene '" + name + "' couldn't be loaded");
                 return;
             }
+            var before = Objects.ToArray();
             suspend++;
             try { build(); }
             finally { suspend--; }
-            foreach (var root in Objects.Where(g => g.transform.parent == null && g.sceneData == loaded).ToArray()) Wake(root);
+            // what the build made wakes, also what it moved to DontDestroyOnLoad
+            foreach (var root in Objects.Except(before).Where(g => g.transform.parent == null).ToArray()) Wake(root);
             SceneManager.RaiseLoaded(new Scene(loaded));
         }
         #endregion
