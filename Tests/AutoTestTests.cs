@@ -59,6 +59,11 @@ public class AutoTestTests : GameTest
         Assert.IsTrue(Wait(TYPE.NONE, "NoSuchObject"));
         Assert.IsTrue(Wait(TYPE.OBJECT_POS, "WaitDog:-2"));
         Assert.IsFalse(Wait(TYPE.OBJECT_POS, "WaitDog:-3"));
+
+        Coroutine later = Host.StartCoroutine(Watcher.WaitEvent(TYPE.OBJECT_POS, 0.5f, "Later:0"));
+        new GameObject("Later");
+        while (!later.IsFinished) Host.Step(1 / 60f);
+        Assert.IsTrue(Watcher.Result);
     }
 
     [Test]

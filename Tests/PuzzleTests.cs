@@ -86,6 +86,20 @@ public class PuzzleTests : GameTest
     }
 
     [Test]
+    public void LineMadeWhileACellIsEmptyCountsOnceTheBoardIsFull()
+    {
+        Paint("BRRG*", "RGYBR", "GYBRG", "YBRGY", "BRGYB");
+        PuzzleOsiri above = Find("BlockFrame(4,4)").GetComponentInChildren<PuzzleOsiri>();
+        above.IsMoving = true;
+        Object.Destroy(Find("BlockFrame(4,5)").GetComponentInChildren<PuzzleOsiri>().gameObject);
+        Drag("BlockFrame(1,1)", 0, -150);
+        Frames(0.5f);
+        above.IsMoving = false;
+        Until(() => Manager.Count.text == "4", 2, "move counted");
+        Assert.AreEqual("Blue", Block(1, 2).sprite.name);
+    }
+
+    [Test]
     public void GiftReachingTheBottomWinsAndReturnsToWorld()
     {
         Paint("BRGYB", "RGYBR", "GYBRG", "YB*GY", "RRBRG");

@@ -143,10 +143,46 @@ public class WorldTests : GameTest
     }
 
     [Test]
+    public void PettingThatEndsMidMotionLeavesTheIdleMotionRunning()
+    {
+        App.DataRangeClass.Set("プリン", 2);
+        EnterWorld();
+        Click("プリン");
+        Frames(0.1f);
+        Click("Mofumofu2");
+        Until(() => Find("MofuMofuGroup") != null, 2);
+        Host.Press(Find("World"));
+        for (int i = 1; i <= 5; i++)
+        {
+            Host.MousePosition += new Vector3(40, 0, 0);
+            Host.Step(1 / 60f);
+        }
+        Host.Release();
+        Click("BackButton");
+        Until(() => Find("プリン/プリン/Taiki") != null, 2);
+        Frames(1);
+        Assert.AreEqual(1, Find("プリン/プリン/Taiki").GetComponent<Animator>().GetFloat("Speed"));
+    }
+
+    [Test]
     public void CreatureLeavesWhenItsStayRunsOut()
     {
         EnterWorld();
         Find("プリン/プリン").GetComponent<WorldOsiri>().RestStayTime = 1e-6f;
+        Until(() => OsiriGroup.Find("プリン") == null, 2);
+    }
+
+    [Test]
+    public void CreatureWhoseStayRunsOutWhileEatingLeavesAfterTheSnack()
+    {
+        EnterWorld();
+        Click("プリン");
+        Frames(0.1f);
+        Click("OyatsuFukidasi");
+        Frames(0.8f);
+        Find("プリン/プリン").GetComponent<WorldOsiri>().RestStayTime = 1e-6f;
+        Frames(0.2f);
+        Assert.IsNotNull(Find("プリン/プリン/Oyatsu"));
         Until(() => OsiriGroup.Find("プリン") == null, 2);
     }
 

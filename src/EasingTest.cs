@@ -57,6 +57,7 @@ public class EasingTest
 
     void OnSceneLoaded(Scene scene, LoadSceneMode SceneMode)
     {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
         IsWaitingScene = false;
     }
 }

@@ -40,6 +40,12 @@ public class GameStateWatcher : MonoBehaviour
         Application.logMessageReceivedThreaded += OnLogMessageReceived;
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+        Application.logMessageReceivedThreaded -= OnLogMessageReceived;
+    }
+
     void OnSceneLoaded(Scene scene, LoadSceneMode SceneMode)
     {
         Debug.Log("[UnitTest]OnSceneLoaded " + scene.name);
@@ -219,15 +225,15 @@ public class GameStateWatcher : MonoBehaviour
     {
         Debug.Log("[UnitTest]WaitObjectPosition " + target);
         // Target format is "name:x"; it passes once the object's x is at or below x, and the
-        // object is looked up only once, before waiting.
+        // object is looked up on each frame, so it may appear while waiting.
         var objectDataList = target.Split(':');
         var objectName = objectDataList[0];
         var objectPos = float.Parse(objectDataList[1]);
-        var foundObject = GameObject.Find(objectName);
         var waittime = 0f;
         while (waittime < LimitTime)
         {
-            if (foundObject.transform.position.x <= objectPos)
+            var foundObject = GameObject.Find(objectName);
+            if (foundObject != null && foundObject.transform.position.x <= objectPos)
             {
                 Result = true;
                 break;

@@ -129,9 +129,14 @@ public class PuzzleBlock : MonoBehaviour
         StartCoroutine(mine.MoveToBlock(next.transform, false));
         yield return StartCoroutine(other.MoveToBlock(transform, false));
 
-        bool delete = false;
+        // 空きマスがあると判定が待つので、結果が返るまで待つ
+        bool? delete = null;
         StartCoroutine(Manager.DeleteBlockFrame((bool result) => delete = result));
-        if (delete)
+        while (delete == null)
+        {
+            yield return null;
+        }
+        if (delete == true)
         {
             Manager.UpdateCount(-1);
             JudgeEnd();

@@ -123,12 +123,12 @@ public class PuzzleManager : SceneCommon
             break;
         }
 
+        if (callback != null)
+        {
+            callback(blockArray != null && blockArray.Count() > 0);
+        }
         if (blockArray != null && blockArray.Count() > 0)
         {
-            if (callback != null)
-            {
-                callback(true);
-            }
             foreach (PuzzleBlock block in blockArray)
             {
                 StartCoroutine(AppUtil.FadeOut(block.GetComponentInChildren<PuzzleOsiri>().gameObject, 0.25f,

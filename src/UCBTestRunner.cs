@@ -36,14 +36,14 @@ public class UCBTestRunner
         var DATA_SSID = App.AppInfo.GAS_SSID_AUTOTEST;
         byte[] rawData = null;
         string filePath = "Assets/AppData/Resources/AutoTest/testcategory.txt.bytes";
-        // CreateText truncates the file, so the old contents are gone as soon as this runs.
-        StreamWriter sw = File.CreateText(filePath);
 
         yield return AppUtil.GetGSSData(DATA_SSID, "Category", (result) =>
         {
             rawData = result;
         });
 
+        // CreateText truncates the file, so it is opened only once the data has come.
+        StreamWriter sw = File.CreateText(filePath);
         sw.Write(Encoding.UTF8.GetString(rawData));
         sw.Flush();
         sw.Close();
@@ -56,7 +56,6 @@ public class UCBTestRunner
         var DATA_SSID = App.AppInfo.GAS_SSID_AUTOTEST;
         byte[] rawData = null;
         string filePath = "Assets/AppData/Resources/AutoTest/testdata.txt.bytes";
-        StreamWriter sw = File.CreateText(filePath);
 
         yield return AppUtil.GetGSSData(DATA_SSID, App.AutoTest.TESTCASE_SHEET, (result) =>
         {
@@ -65,16 +64,16 @@ public class UCBTestRunner
 
         // Trailing newlines are trimmed so the split never yields an empty last row.
         var testCaseData = Encoding.UTF8.GetString(rawData).TrimEnd();
+        StreamWriter sw = File.CreateText(filePath);
         sw.Write(testCaseData);
+        sw.Flush();
+        sw.Close();
         AutoTestRunner.AllTestCases = testCaseData;
 
         var testCaseList = testCaseData.Split('\n');
         var fieldList = testCaseList[2].Split('\t');
         // The initial scene is the fifth tab field of the third line.
         InitScene = fieldList[4];
-
-        sw.Flush();
-        sw.Close();
     }
 
 

@@ -79,9 +79,10 @@ public class WorldItemManager : MonoBehaviour
         // only when the normal face is shown, so the robot cannot be tapped again.
         GetComponent<Collider2D>().enabled = false;
 
+        Coroutine flip = null;
         foreach (var wi in transform.parent.GetComponentsInChildren<WorldItem>())
         {
-            StartCoroutine(wi.ChangeAspect(robot, wait));
+            flip = StartCoroutine(wi.ChangeAspect(robot, wait));
         }
 
         if (wait)
@@ -94,6 +95,12 @@ public class WorldItemManager : MonoBehaviour
         if (robot)
         {
             transform.parent.Find("Robot").GetComponent<RobotDog>().Show();
+        }
+
+        if (wait)
+        {
+            // The collider and the rotation wait for the flip to end.
+            yield return flip;
         }
 
         GetComponent<Collider2D>().enabled = !robot;

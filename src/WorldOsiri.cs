@@ -301,6 +301,7 @@ public class WorldOsiri : MonoBehaviour {
 	}
 
 	private IEnumerator StopMouseAction() {
+		Animator animator = MotionAnimator;
 		Collider2D collider = MotionAnimator.GetComponent<Collider2D>();
 		// With the collider off, drags are ignored until the whole clip has played.
 		collider.enabled = false;
@@ -311,7 +312,10 @@ public class WorldOsiri : MonoBehaviour {
 
 		yield return AppUtil.Wait(MotionAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length);
 
-		PlayMotion(false);
+		// If petting ended during the wait, the motion now shown is left running.
+		if (MotionAnimator == animator) {
+			PlayMotion(false);
+		}
 		collider.enabled = true;
 	}
 
@@ -345,9 +349,9 @@ public class WorldOsiri : MonoBehaviour {
 		AnimatorStateInfo info = MotionAnimator.GetCurrentAnimatorStateInfo(0);
 		// A non-looping state whose time has run below zero is restarted at the beginning.
 		if (!info.loop) {
-			float clipLength = MotionAnimator.GetCurrentAnimatorClipInfo(0)[0].clip.length;
-			if (info.normalizedTime > clipLength) {
-				MotionAnimator.Play(info.fullPathHash, 0, clipLength);
+			// Normalized time reaches 1 at the clip's end, whatever its length.
+			if (info.normalizedTime > 1) {
+				MotionAnimator.Play(info.fullPathHash, 0, 1);
 			}
 			if (info.normalizedTime < 0) {
 				MotionAnimator.Play(info.fullPathHash, 0, 0);
@@ -385,7 +389,9 @@ public class WorldOsiri : MonoBehaviour {
 		if (App.PlayerStatus.CountryName != "日本") {
 			return;
 		}
-		if (RestStayTime <= 0) {
+		// Once the creature has begun to leave, its animator is off. Until then a stay that ran out
+		// while it ate or was petted is checked again, so it leaves when it is next idle.
+		if (RestStayTime <= 0 && !MotionAnimator.enabled) {
 			return;
 		}
 		// Wall-clock minutes times TIME_SPEED; 2 minutes at TIME_SPEED 1.5 subtracts 3.
