@@ -25,7 +25,7 @@ public class DebugMenuTests : GameTest
     {
         Assert.AreEqual("サンプル１", Find("PlayerStatus/Sample1/LabelText").GetComponent<Text>().text);
         Assert.AreEqual("ゲーム速度", Find("Settings/GAME_SPEED/LabelText").GetComponent<Text>().text);
-        Assert.IsNotNull(Find("DebugTemp/Item7"));
+        Assert.IsNotNull(Find("DebugTemp/OsiriScale"));
 
         Type("Sample2", "5");
         Type("GAME_SPEED", "2.5");

@@ -25,7 +25,7 @@ public class WorldTests : GameTest
     [Test]
     public void CreaturesVisitOnceEachAndAgainWhenTheTimeComes()
     {
-        App.DebugTemp.Item7 = 2;
+        App.DebugTemp.OsiriScale = 2;
         try
         {
             EnterWorld();
@@ -49,7 +49,7 @@ public class WorldTests : GameTest
         }
         finally
         {
-            App.DebugTemp.Item7 = 1;
+            App.DebugTemp.OsiriScale = 1;
         }
     }
 

@@ -82,9 +82,9 @@ public class AnalyticsManager
 	{
 		// Walks up to the root, e.g. Canvas > Panel > Button gives "Canvas/Panel/Button".
 		string path = main.name;
-		for (Transform tmp = main.parent; tmp != null; tmp=tmp.parent) 
+		for (Transform parent = main.parent; parent != null; parent=parent.parent) 
 		{
-			path = tmp.name + "/" + path;
+			path = parent.name + "/" + path;
 		}
 		//Hierarchyパス
 		return path;

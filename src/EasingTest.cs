@@ -43,9 +43,9 @@ public class EasingTest
         {
             // The eased value drives only y, with x fixed at 0, repeated five times so the curve
             // can be watched.
-            yield return AppUtil.MoveEasingFloat(2, -2, (tmp) =>
+            yield return AppUtil.MoveEasingFloat(2, -2, (y) =>
             {
-                imageObj.transform.position = new Vector2(0, tmp);
+                imageObj.transform.position = new Vector2(0, y);
             }, true, 0.5f, ease);
         }
         Assert.IsTrue(true);

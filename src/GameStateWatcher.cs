@@ -192,10 +192,10 @@ public class GameStateWatcher : MonoBehaviour
         var levelList = waitLevel.Split('>', '=', '<');
         Debug.Log("levelList=" + string.Join(",", levelList));
         var expected = float.Parse(levelList[ope.Length]);
-        var defaulLv = 0f;
+        var defaultLv = 0f;
         // A missing key reads as 0, or as -1 when 0 is expected, so an absent key never equals the
         // expected value.
-        if (defaulLv == expected) defaulLv = -1;
+        if (defaultLv == expected) defaultLv = -1;
 
         JudgeLevel judge = (float x) => { return x == expected; };
         switch (ope)
@@ -209,7 +209,7 @@ public class GameStateWatcher : MonoBehaviour
 
         for (var i = 0; i < LimitTime / WaitUnitTime; i++)
         {
-            var lv = PlayerPrefs.GetFloat(levelList[0], defaulLv);
+            var lv = PlayerPrefs.GetFloat(levelList[0], defaultLv);
             Debug.Log("[UnitTest]WaitLevel " + i + "/" + LimitTime / WaitUnitTime + " " + levelList[0] + ":" + lv);
             if (judge(lv))
             {

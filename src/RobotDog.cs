@@ -46,9 +46,9 @@ public class RobotDog : MonoBehaviour
         yield return AppUtil.Wait(2.5f);
 
         SetImage("MoveLeft");
-        yield return AppUtil.MoveEasingFloat(12, 0, (float tmp) => 
+        yield return AppUtil.MoveEasingFloat(12, 0, (float x) => 
             {
-                updatePos.x = tmp;
+                updatePos.x = x;
                 transform.localPosition = updatePos;
             }, false, WalkTotalTime, EasingFunction.Ease.EaseOutQuad, null);
 
@@ -57,9 +57,9 @@ public class RobotDog : MonoBehaviour
         Animator.enabled = false;
 
         SetImage("MoveLeft");
-        yield return AppUtil.MoveEasingFloat(0, -12, (float tmp) =>
+        yield return AppUtil.MoveEasingFloat(0, -12, (float x) =>
             {
-                updatePos.x = tmp;
+                updatePos.x = x;
                 transform.localPosition = updatePos;
             }, false, WalkTotalTime, EasingFunction.Ease.EaseInQuad, null);
 
@@ -79,9 +79,9 @@ public class RobotDog : MonoBehaviour
         yield return AppUtil.Wait(2.5f);
 
         SetImage("MoveRight");
-        yield return AppUtil.MoveEasingFloat(-12, 0, (float tmp) =>
+        yield return AppUtil.MoveEasingFloat(-12, 0, (float x) =>
             {
-                updatePos.x = tmp;
+                updatePos.x = x;
                 transform.localPosition = updatePos;
             }, false, WalkTotalTime, EasingFunction.Ease.EaseOutQuad, null);
 
@@ -90,9 +90,9 @@ public class RobotDog : MonoBehaviour
         Animator.enabled = false;
 
         SetImage("MoveRight");
-        yield return AppUtil.MoveEasingFloat(0, 12, (float tmp) =>
+        yield return AppUtil.MoveEasingFloat(0, 12, (float x) =>
             {
-                updatePos.x = tmp;
+                updatePos.x = x;
                 transform.localPosition = updatePos;
             }, false, WalkTotalTime, EasingFunction.Ease.EaseInQuad, null);
 

@@ -191,7 +191,7 @@ public class World : SceneCommon
 			GameObject osiri = new GameObject(country.Osiri[i].prefab.name);
 			osiri.transform.position = OsiriPosition[index];
 			// The child prefab keeps its own transform, and this wrapper sets position and scale.
-			osiri.transform.localScale = Vector3.one * App.DebugTemp.Item7;
+			osiri.transform.localScale = Vector3.one * App.DebugTemp.OsiriScale;
 			osiri.transform.parent = Group;
 			Instantiate(country.Osiri[i].prefab, osiri.transform);
 			OsiriList[index] = osiri.GetComponentInChildren<WorldOsiri>();

@@ -71,7 +71,7 @@ public class WorldOsiri : MonoBehaviour {
 	public IEnumerator ChangeMotion(string motionName) {
 		// Everything is hidden first, so an unknown name such as "NONE" leaves the creature
 		// hidden.
-		SetAcitive(false);
+		SetActive(false);
 		if (transform.Find(motionName) == null) {
 			// A level without its own start animation falls back to its plain petting object.
 			motionName = motionName.Replace("StartMofuMofu", "MofuMofu");
@@ -167,9 +167,9 @@ public class WorldOsiri : MonoBehaviour {
 		}
 
 		// A drag longer than 100 pixels counts as a flick.
-		bool isFricking = ((MouseDownPosition - Input.mousePosition).magnitude > 100);
+		bool isFlicking = ((MouseDownPosition - Input.mousePosition).magnitude > 100);
 		string motionName = "None";
-		if (isFricking) {
+		if (isFlicking) {
 			bool isRightFlicking = (Input.mousePosition.x > MouseDownPosition.x);
 			if (isRightFlicking) {
 				motionName = "右フリック";
@@ -371,7 +371,7 @@ public class WorldOsiri : MonoBehaviour {
 		MotionAnimator.speed = speed * App.Settings.GAME_SPEED;
 	}
 
-	private void SetAcitive(bool active) {
+	private void SetActive(bool active) {
 		string[] motionNames = {"Taiki", "Oyatsu", "MofuMofu"};
 		foreach (string motionName in motionNames) {
 			if (transform.Find(motionName) != null) {

@@ -9,14 +9,14 @@ namespace App
 	public static class DebugTemp
 	{
 		[AppUtil.TitleAttribute("DebugSample")]
-		public static float Item2 { get;set;}
+		public static float DebugSample { get;set;}
 		[AppUtil.TitleAttribute("おしりの大きさ")]
-		public static float Item7 { get;set;}
+		public static float OsiriScale { get;set;}
 		static DebugTemp()
 		{
 			// Not kept in PlayerPrefs; it returns to 3 on every app start.
-			Item2 = 3;
-			Item7 = 1;
+			DebugSample = 3;
+			OsiriScale = 1;
 		}
 	}
 }
