@@ -17,9 +17,7 @@ public class AnalyticsManager
 		if(!PlayerPrefs.HasKey(DeviceInfoKey))
 		{
 			List<string> values = new List<string>();
-			Guid guid = Guid.NewGuid();
-			string uuid = guid.ToString();
-			values.Add(uuid);
+			values.Add(Guid.NewGuid().ToString());
 			values.Add(SystemInfo.operatingSystem);
 			values.Add(SystemInfo.deviceModel);
 			// Height comes before width, e.g. height 1334 and width 750 give "1334x750".
@@ -49,8 +47,7 @@ public class AnalyticsManager
 		data += GetDeviceInfo() + "\t";
 		data += string.Join("\t", eventDataList);
 		data += "\t";
-		var eventList = AutoTestRunner.GetStatusStringArray();
-		data += eventList[1];
+		data += AutoTestRunner.GetStatusStringArray()[1];
 		AppUtil.PostData (App.AppInfo.GAS_SSID_ANALYTICS, App.BuildInfo.APP_NAME, data, string.Empty);
 	}
 
@@ -68,8 +65,7 @@ public class AnalyticsManager
 		list.Add(eventData);
 		list.Add(target.name);
 		list.Add (GetHierarchyPath (target));
-		var eventList = AutoTestRunner.GetStatusStringArray();
-		list.Add(eventList[1]);
+		list.Add(AutoTestRunner.GetStatusStringArray()[1]);
 		AppUtil.PostData(App.AppInfo.GAS_SSID_AUTOTEST, "操作ログ", string.Join ("\t", list.ToArray ()), string.Empty);
 	}
 

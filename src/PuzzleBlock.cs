@@ -166,7 +166,7 @@ public class PuzzleBlock : MonoBehaviour
     {
         yield return new WaitForSeconds(0.2f);
         float count = App.Puzzle.BLOCK_MOVE_COUNT;
-        Vector3 distance = (NextBlockList[1].transform.position - transform.position) / count;
+        Vector3 distance = (NextBlockList[DIRECTION_TOP].transform.position - transform.position) / count;
         distance *= 15.0f / 10.0f;
         for (int i = 0; i < count; i++)
         {

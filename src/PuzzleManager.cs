@@ -134,7 +134,7 @@ public class PuzzleManager : SceneCommon
                 StartCoroutine(AppUtil.FadeOut(block.GetComponentInChildren<PuzzleOsiri>().gameObject, 0.25f,
                     (Object target) =>
                     {
-                        Destroy((GameObject)target);
+                        Destroy(target);
                     }));
             }
 

@@ -16,7 +16,7 @@ public class PuzzleOsiri : MonoBehaviour
     {
         if (Time.timeScale > 0 && !IsMoving)
         {
-            PuzzleBlock next = GetComponentInParent<PuzzleBlock>().NextBlockList[3];
+            PuzzleBlock next = GetComponentInParent<PuzzleBlock>().NextBlockList[(int)Direction.BOTTOM];
             if (next == null)
             {
                 return;

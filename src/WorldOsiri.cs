@@ -42,7 +42,7 @@ public class WorldOsiri : MonoBehaviour {
 			}
         }
 
-		(Instantiate(Resources.Load<GameObject>("FukidasiSet"), transform) as GameObject).name = "FukidasiSet";
+		Instantiate(Resources.Load<GameObject>("FukidasiSet"), transform).name = "FukidasiSet";
 
 		gameObject.name = OsiriName;
 		RestStayTime = BaseStayTime;
@@ -472,7 +472,7 @@ public class WorldOsiri : MonoBehaviour {
 	}
 
 	private IEnumerator OyatsuAgeru() {
-		GameObject oyatsu = Instantiate(Resources.Load<GameObject>("Oyatsu"), transform) as GameObject;
+		GameObject oyatsu = Instantiate(Resources.Load<GameObject>("Oyatsu"), transform);
 		// The snack sprite comes from the current country's resource folder.
 		oyatsu.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Countries/" + App.PlayerStatus.CountryName + "/Oyatsu");
 
