@@ -85,11 +85,11 @@ public class World : SceneCommon
 		}
 
 		// おしり
-		DateTime now = App.PlayerStatus.NextTimeOsiri;
+		DateTime next = App.PlayerStatus.NextTimeOsiri;
 		DateTime current = DateTime.Now;
 		// Fires once the scheduled time has been reached or passed. A long pause still gives only
 		// one spawn, because the next time is measured from now rather than from the missed time.
-		if ((current - now).TotalSeconds >= 0)
+		if ((current - next).TotalSeconds >= 0)
         {
 			App.PlayerStatus.NextTimeOsiri = current.AddSeconds(App.Settings.INTERVAL * 60f / App.Settings.TIME_SPEED);
 			UpdateOsiri();

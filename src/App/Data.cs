@@ -16,7 +16,7 @@ namespace App
 		/// Columns 0 to 2 hold the sheet marker, group name and key; numeric values start at column
 		/// 3.
 		/// </summary>
-		private static readonly int HEADER_ROWCOUNT = 3;
+		private static readonly int HEADER_COLUMNCOUNT = 3;
 		public static readonly string DATA_FILE_PATH = "GameData/"+BuildInfo.APP_ID+"Data-SJIS.txt";
 
 		//最終更新時間
@@ -85,7 +85,7 @@ namespace App
 
 				//ステップデータリストを作成
 				List<int> d = new List<int> ();
-				for (int i = HEADER_ROWCOUNT; i < datas.Length; i++) 
+				for (int i = HEADER_COLUMNCOUNT; i < datas.Length; i++) 
 				{
 					int n = 0;
 					// Cells that do not parse become 0.
